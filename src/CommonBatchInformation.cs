@@ -3,6 +3,7 @@
 using System;
 using System.Data;
 
+using Sage.Diagnostics;
 using Sage.MINOVIO.TransactionService.Batch;
 using Sage.MINOVIO.TransactionService.Internal;
 
