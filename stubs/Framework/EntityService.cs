@@ -39,17 +39,25 @@ namespace Sage.Business.AOF
     /// </summary>
     public class EntityService
     {
-        private readonly CompanyData _company;
+        private readonly string _database;
         private DataSet _pending;
 
+        /// <summary>
+        /// The company data is opened at the first call.
+        /// </summary>
         public EntityService(AccountingConnectionInfo connectionInfo)
         {
-            _company = CompanyData.Open(((CREPervasiveConnectionInfo)connectionInfo).Database);
+            _database = ((CREPervasiveConnectionInfo)connectionInfo).Database;
+        }
+
+        private CompanyData Company
+        {
+            get { return CompanyData.Open(_database); }
         }
 
         private DataSet Data
         {
-            get { return _pending ?? _company.Data; }
+            get { return _pending ?? Company.Data; }
         }
 
         public DataSet GetEntity(string entityName, string operationSetName)
@@ -166,7 +174,7 @@ namespace Sage.Business.AOF
             }
             entity.AcceptChanges();
             if (_pending == null)
-                _company.Save();
+                Company.Save();
             return written;
         }
 
@@ -174,16 +182,16 @@ namespace Sage.Business.AOF
         {
             if (_pending != null)
                 throw new InvalidOperationException("A transaction is already open.");
-            _pending = _company.Data.Copy();
+            _pending = Company.Data.Copy();
         }
 
         public void CommitTransaction()
         {
             if (_pending == null)
                 throw new InvalidOperationException("No transaction is open.");
-            _company.Data = _pending;
+            Company.Data = _pending;
             _pending = null;
-            _company.Save();
+            Company.Save();
         }
 
         public void RollbackTransaction()
