@@ -40,6 +40,7 @@ namespace Example
                 batch.Post();
                 Print("Global batch rows", rows);
                 globalBatchId = rows.Rows[0]["BatchId"];
+                Console.WriteLine("Global batch id: " + globalBatchId);
                 Print("Posted in the company", Stored(session, "Transaction", "TransactionsByBatch", globalBatchId));
             }
             Print("Global batch kept after Dispose", Stored(session, "Batch", "BatchByBatchId", globalBatchId));
@@ -50,6 +51,7 @@ namespace Example
                 rows.Rows.Add(null, null, "1400", 75.50m);
                 rows.Rows.Add(null, null, "1410", 12.25m);
                 batch.Post();
+                Console.WriteLine("Legacy batch id: " + rows.Rows[0]["BatchId"]);
                 Print("Legacy batch rows", rows);
                 Print("Posted in the company", Stored(session, "LegacyTransaction", "LegacyTransactionsByBatch", rows.Rows[0]["BatchId"]));
             }
