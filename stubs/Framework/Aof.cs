@@ -1,6 +1,5 @@
 // Stand-in for the application object framework (Sage.AOF): the session marker and the
 // working set that the calling program and the add-ins share.
-using System;
 using System.Collections;
 
 namespace Sage.AOF
@@ -26,8 +25,6 @@ namespace Sage.AOF
 
         public void UpdateValue(string key, object value)
         {
-            if (!_values.ContainsKey(key))
-                throw new ArgumentException("No value is held under '" + key + "'.", "key");
             _values[key] = value;
         }
 

@@ -30,7 +30,7 @@ namespace Sage.Business.AOF
     public interface IEntityService
     {
         DataSet GetEntity(string entityName, string operationSetName, Hashtable parameters);
-        object UpdateEntity(DataSet entity);
+        void UpdateEntity(DataSet entity);
     }
 
     /// <summary>
@@ -118,18 +118,17 @@ namespace Sage.Business.AOF
             return results;
         }
 
-        public object UpdateEntity(DataSet entity)
+        public void UpdateEntity(DataSet entity)
         {
-            return UpdateEntity(entity, null, null);
+            UpdateEntity(entity, null, null);
         }
 
         /// <summary>
         /// Writes the added, changed and deleted rows. New rows get the next number in each
         /// auto-numbered column, which is handed back to the caller's row.
         /// </summary>
-        public object UpdateEntity(DataSet entity, Hashtable parameters, WorkingSet workingSet)
+        public void UpdateEntity(DataSet entity, Hashtable parameters, WorkingSet workingSet)
         {
-            int written = 0;
             foreach (DataTable table in entity.Tables)
             {
                 DataTable target = Data.Tables[table.TableName];
@@ -166,16 +165,12 @@ namespace Sage.Business.AOF
                     }
                     else if (row.RowState == DataRowState.Deleted)
                         FindStored(target, row).Delete();
-                    else
-                        continue;
-                    written++;
                 }
                 target.AcceptChanges();
             }
             entity.AcceptChanges();
             if (_pending == null)
                 Company.Save();
-            return written;
         }
 
         public void BeginTransaction()

@@ -23,10 +23,5 @@ namespace Stubs.HostModule
             table.Columns.Add("Amount", typeof(decimal));
             table.Columns.Add("Posted", typeof(bool)).DefaultValue = false;
         }
-
-        public DataTable LegacyTransaction
-        {
-            get { return Tables["LegacyTransaction"]; }
-        }
     }
 }
