@@ -108,7 +108,8 @@ namespace Sage.MINOVIO.TransactionService
                 throw new InvalidOperationException(stringTable.BatchAlreadyDisposed);
 
             // Ids are stamped before the set goes to the service, so every added row carries the
-            // common batch id.
+            // common batch id. The schema is fetched first if Transactions was never read.
+            GetSchema();
             EnsureCommonBatchIds();
             _transactionService.ProcessTransactions(Transactions, _sessionState, _thisBatch);
         }

@@ -557,9 +557,10 @@ namespace Sage.MINOVIO.TransactionService {
 			}
 
 			// If the metadata row exists but the component does not implement
-			// ITransactionServiceAddin, nothing is cached and this indexer throws
-			// KeyNotFoundException instead of returning null.
-			return _transactionServiceAddins[transactionAbbr];
+			// ITransactionServiceAddin, nothing is cached and null is returned.
+			ITransactionServiceAddin cachedAddin;
+			_transactionServiceAddins.TryGetValue(transactionAbbr, out cachedAddin);
+			return cachedAddin;
 		}
 
 		internal bool TransactionUsesGlobalBatch(string transactionAbbr)

@@ -124,6 +124,7 @@ namespace Tests
         public void ProcessTransactionsSavesTheRowsOnTheCommonBatch()
         {
             TransactionBatch batch = Service.CreateTransactionBatch("JE", 1001, _workingSet, BatchSource.APEnterChecks);
+            batch.ProcessTransactions();
             DataTable rows = batch.Transactions.Tables["Transaction"];
             DataRow row = rows.Rows.Add(null, null, "1000", 10m, "paid");
             row["BatchId"] = 77L;
