@@ -52,7 +52,7 @@ namespace Sage.MINOVIO.TransactionService {
 		private InteropTsObjectFactory.IObjectFactory _objectFactory;
 		private ISecurity _securityObj;
 		private CRESession _session;
-		private Sage.MINOVIO.TransactionService.Batch.CommonBatchManager _batchManager;
+		private CommonBatchManager _batchManager;
 
 		#region Key string constants
 
@@ -119,18 +119,18 @@ namespace Sage.MINOVIO.TransactionService {
 			_oldEntityService = new EntityService(_session.CompanyDataFolderConnection);
 			LoadMetadata();
 
-			InteropTsGoldSuiteManager.SuiteManagerClass s = new InteropTsGoldSuiteManager.SuiteManagerClass();
+			InteropTsGoldSuiteManager.SuiteManagerClass suiteManager = new InteropTsGoldSuiteManager.SuiteManagerClass();
 			AccountingConnectionInfo connectionInfo = _session.CompanyDataFolderConnection;
 			InteropTsGoldDataConnection.DataConnection conn = new InteropTsGoldDataConnection.DataConnectionClass();
 			conn.Connect(((CREPervasiveConnectionInfo)connectionInfo).Database);
-			s.DataConnection = (InteropTsDataConnection.IDataConnection)conn;
-			s.DeveloperID = "807568A0-5E88-4bfe-B856-C0240513767A";
-			_objectFactory = (InteropTsObjectFactory.IObjectFactory)s.FactoryManager;
+			suiteManager.DataConnection = (InteropTsDataConnection.IDataConnection)conn;
+			suiteManager.DeveloperID = "807568A0-5E88-4bfe-B856-C0240513767A";
+			_objectFactory = (InteropTsObjectFactory.IObjectFactory)suiteManager.FactoryManager;
 			_securityObj = (ISecurity)_objectFactory.CreateObject("tsGoldSecurityManager.SecurityManager");
 
 			CompanyInfoServices companyInfo = new CompanyInfoServices();
 			companyInfo.GetCompanyInfo();
-			_entityService = (Sage.Business.AOF.SageEntityService)EntityServiceFactory.Create((Sage.AOF.ISession)_session);
+			_entityService = (Sage.Business.AOF.SageEntityService)EntityServiceFactory.Create(_session);
 
 			// The set is discarded, but each call also records the key and value in the internal
 			// working set, which later calls copy into every client set.
@@ -352,41 +352,41 @@ namespace Sage.MINOVIO.TransactionService {
 
 			// The add-in is found by the DataSet name, so the operation set must keep the name of
 			// the entity returned by GetSchema.
-			ITransactionServiceAddin Addin = infoCache.GetAddinForEntity(operationSet.DataSetName);
+			ITransactionServiceAddin addin = infoCache.GetAddinForEntity(operationSet.DataSetName);
 
-			if (Addin != null)
+			if (addin != null)
 			{
-				Sage.AOF.WorkingSet LocalCWS = sessionState;
+				Sage.AOF.WorkingSet clientWorkingSet = sessionState;
 
-				if(null == LocalCWS)
-				    LocalCWS = new Sage.AOF.WorkingSet();
+				if(null == clientWorkingSet)
+				    clientWorkingSet = new Sage.AOF.WorkingSet();
 
-				_PrefillClientWorkingSetFromInternalWorkingSet(LocalCWS);
+				_PrefillClientWorkingSetFromInternalWorkingSet(clientWorkingSet);
 				// Update, not add, so a reference left by an earlier call is replaced with this
 				// instance.
-				_UpdateObjectToWorkingSet(TransactionServiceObjectKey, this, LocalCWS);
+				_UpdateObjectToWorkingSet(TransactionServiceObjectKey, this, clientWorkingSet);
 				System.Collections.Hashtable entityParameters = null;
 
 				if(null != sessionState && sessionState.Contains(EntityParametersKey))
 					entityParameters = (System.Collections.Hashtable)sessionState.GetValue(EntityParametersKey);
 
 				if (_devId == "4DEB77A7-D9CD-4560-A52D-088AF3020D9A")
-					_AddObjectToWorkingSet("UsedByDevelopmentPartner", true, LocalCWS);
+					_AddObjectToWorkingSet("UsedByDevelopmentPartner", true, clientWorkingSet);
 
 				try
 				{
 					_entityService.BeginTransaction();
-					Addin.ProcessTransactions(operationSet, LocalCWS, batch);
+					addin.ProcessTransactions(operationSet, clientWorkingSet, batch);
 
 					// The partner flag is dropped before the entity update so that it is seen only
 					// by the add-in.
-					if (LocalCWS.Contains("UsedByDevelopmentPartner"))
-						LocalCWS.RemoveValue("UsedByDevelopmentPartner");
+					if (clientWorkingSet.Contains("UsedByDevelopmentPartner"))
+						clientWorkingSet.RemoveValue("UsedByDevelopmentPartner");
 
 					// An add-in may empty the set to skip the generic update while still
 					// committing its own changes.
 					if (operationSet.Tables.Count != 0)
-						_entityService.UpdateEntity(operationSet, entityParameters, LocalCWS);
+						_entityService.UpdateEntity(operationSet, entityParameters, clientWorkingSet);
 
 					_entityService.CommitTransaction();
 				}
@@ -408,7 +408,7 @@ namespace Sage.MINOVIO.TransactionService {
 				}
 				finally
 				{
-					_RemoveTransactionServiceInfoFromWorkingSet(LocalCWS);
+					_RemoveTransactionServiceInfoFromWorkingSet(clientWorkingSet);
 				}
 			}
 			else
@@ -524,8 +524,6 @@ namespace Sage.MINOVIO.TransactionService {
 			// With security disabled every task id passes and the add-in is never consulted.
 			if (_securityObj.IsSecurityEnabled())
 			{
-				AccountingConnectionInfo chAccount = _session.CompanyDataFolderConnection;
-				
 				IClientID ic = _securityObj as IClientID;
 				ic.ClientID = Sage.Security.StringEncoder.EncodeKey("807568A0-5E88-4bfe-B856-C0240513767A");
 
