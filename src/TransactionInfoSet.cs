@@ -122,11 +122,11 @@ namespace Sage.MINOVIO.TransactionService
 
 			if (_infoStorage.ContainsKey(tranAbbr))
 			{
-				TransactionInfoSet tji = _infoStorage[tranAbbr];
+				TransactionInfoSet infoSet = _infoStorage[tranAbbr];
 				// The entity name is read before the info is dropped, so both maps lose the type
 				// together.
-				_entityToAbbrMapper.Remove(tji.entity.DataSetName);
-				tji.ReleaseUse();
+				_entityToAbbrMapper.Remove(infoSet.entity.DataSetName);
+				infoSet.ReleaseUse();
 				_infoStorage.Remove(tranAbbr);
 			}
 			else
@@ -162,8 +162,8 @@ namespace Sage.MINOVIO.TransactionService
 			
 			if (_infoStorage.ContainsKey(tranAbbr))
 			{
-				TransactionInfoSet tji = _infoStorage[tranAbbr];
-				return tji.Addin;
+				TransactionInfoSet infoSet = _infoStorage[tranAbbr];
+				return infoSet.Addin;
 			}
 			else
 			{
